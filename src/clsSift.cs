@@ -230,7 +230,7 @@ namespace MiteTo
 				for(i=0;i<strarry.Length;i++)      
 				{       
 					String[] strarry2 = System.Text.RegularExpressions.Regex.Split(strarry[i],">",RegexOptions.IgnoreCase);    
-					if(strarry2.Length>1)     
+					if(i>0 && strarry2.Length>1)     
 					{      
 						for(j=0;j<strarry2.Length;j++)       
 						{        
