@@ -93,7 +93,7 @@ namespace MiteTo.Tests
 			Assert.Equal(1.5, news.Rows[0]["score"]);
 			Assert.Equal(DBNull.Value, news.Rows[1]["score"]);
 			Assert.Equal("c", news.Rows[2]["title"]);
-			Assert.Contains("syntax error", Page.Alerts(() => clsSqlConn.SQLReturnDataSet("SELEC 1", "news")));
+			Assert.Contains("alert(\"SQLite error\\r\\nnear \\\"SELEC\\\": syntax error", Page.Alerts(() => clsSqlConn.SQLReturnDataSet("SELEC 1", "news")));
 		}
 
 		[Fact]
