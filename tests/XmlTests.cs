@@ -22,8 +22,7 @@ namespace MiteTo.Tests
 		public void BrokenXmlAlertsTheError()
 		{
 			string alert = Page.Alerts(() => clsXml.XMLToDataSet("<news><item>"));
-			Assert.Contains("<script", alert);
-			Assert.Contains("alert(", alert);
+			Assert.StartsWith("<script type=\"text/javascript\">alert(", alert);
 			Assert.Contains("end of file", alert);
 		}
 

@@ -291,15 +291,18 @@ namespace SqlServer
 			string sql = request == 5 ? "BEGIN" : request == 7 ? "COMMIT" : request == 8 ? "ROLLBACK" : null;
 			if (sql == null) throw new NotSupportedException("Transaction request " + request + " is not supported by the stand-in.");
 			using (var command = new SqliteCommand(sql, sqlite)) command.ExecuteNonQuery();
-			if (request == 5) transaction++;
-			byte[] descriptor = BitConverter.GetBytes(transaction), none = new byte[0];
-			w.Write((byte)0xE3);
-			w.Write((ushort)11);
-			w.Write((byte)(request == 5 ? 8 : request + 2));
-			w.Write((byte)(request == 5 ? 8 : 0));
-			w.Write(request == 5 ? descriptor : none);
-			w.Write((byte)(request == 5 ? 0 : 8));
-			w.Write(request == 5 ? none : descriptor);
+			w.Write(new byte[] { 0xE3, 11, 0 });
+			if (request == 5)   // new value: the descriptor that the client sends back
+			{
+				w.Write(new byte[] { 8, 8 });
+				w.Write(++transaction);
+				w.Write((byte)0);
+			}
+			else   // old value: the descriptor that ends
+			{
+				w.Write(new byte[] { (byte)(request + 2), 0, 8 });
+				w.Write(transaction);
+			}
 			Done(0xFD, 0, 0);
 		}
 
