@@ -9,10 +9,15 @@ namespace MiteTo
 	/// </summary>
 	public class clsAccessConn
 	{
+		[ThreadStatic]   //每个请求线程各用自己的连接
 		private static OleDbConnection connopen=null;    //创建一个连接
+		[ThreadStatic]
 		private static OleDbDataAdapter Adaptertable=null;   //创建Access的适配器
+		[ThreadStatic]
 		private static DataSet datasetjk=null;   //创建DataSet
+		[ThreadStatic]
 		private static OleDbCommand Commandtable=null;   //创建命令集OleDbCommand
+		[ThreadStatic]
 		private static OleDbDataReader Datareaderjk=null;   //创建数据读取OleDbDataReader
         public static string SqlStr;  //数据连接串
            
@@ -301,7 +306,7 @@ namespace MiteTo
 			
 			string strSql ;
 			strSql = "";
-			if (intRowCount != 0)   //结果不为零
+			if (intRowCount > intPageValue*(Coding-1))   //当前页有记录
 			{	
 				//判断总行数是否小于 intPageValue * Coding
 				if((intRowCount - 1)  < (intPageValue * Coding))

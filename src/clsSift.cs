@@ -111,7 +111,7 @@ namespace MiteTo
 			{
 				string str=""; 
                 string strbad = strstring;
-                String[] aaa = System.Text.RegularExpressions.Regex.Split(strbad, "<SCRIPT ", RegexOptions.IgnoreCase);   
+                String[] aaa = System.Text.RegularExpressions.Regex.Split(strbad, "<SCRIPT(?=[\\s>])", RegexOptions.IgnoreCase);   
 				if(aaa.Length>1) 
 				{    
                     for (int i = 0;i<aaa.Length ;i++)    
@@ -147,7 +147,7 @@ namespace MiteTo
 			int start;   //开始 
 			int end;     //尾部 
 			string str=""; 
-			string strtable = strstring.ToLower().Replace("</table>",""); 
+			string strtable = Regex.Replace(strstring, "</table>", "", RegexOptions.IgnoreCase); 
 			str = strtable; 
 			while(strtable.ToLower().IndexOf("<table")>-1) 
 			{     //清掉标记<table>    
@@ -163,7 +163,7 @@ namespace MiteTo
 				}
 				str = strtable;   
 			}     	   
-			strtable = strtable.ToLower().Replace("</tbody>","");   
+			strtable = Regex.Replace(strtable, "</tbody>", "", RegexOptions.IgnoreCase);   
 			while(strtable.ToLower().IndexOf("<tbody")>-1)     
 			{     //清掉标记<tbody>    
 				start=strtable.ToLower().IndexOf("<tbody"); 
@@ -178,7 +178,7 @@ namespace MiteTo
 				}
 				str = strtable;  
 			}   
-			strtable = strtable.ToLower().Replace("</tr>","");   
+			strtable = Regex.Replace(strtable, "</tr>", "", RegexOptions.IgnoreCase);   
 			while(strtable.ToLower().IndexOf("<tr")>-1)   
 			{     //清掉标记<tr>   
 				start=strtable.ToLower().IndexOf("<tr");   
@@ -193,7 +193,7 @@ namespace MiteTo
 				}
 				str = strtable;  
 			}   
-			strtable = strtable.ToLower().Replace("</td>","");      
+			strtable = Regex.Replace(strtable, "</td>", "", RegexOptions.IgnoreCase);      
 			while(strtable.ToLower().IndexOf("<td")>-1)   
 			{     //清掉标记<td>   
 				start=strtable.ToLower().IndexOf("<td");   
@@ -224,7 +224,7 @@ namespace MiteTo
 			int j;  
 			string str="";	
 			string strbad=strstring; 
-			String[] strarry = System.Text.RegularExpressions.Regex.Split(strbad,"<IMG ",RegexOptions.IgnoreCase); 
+			String[] strarry = System.Text.RegularExpressions.Regex.Split(strbad,"<IMG(?=[\\s>])",RegexOptions.IgnoreCase); 
 			if(strarry.Length>1) 
 			{      
 				for(i=0;i<strarry.Length;i++)      
@@ -274,7 +274,7 @@ namespace MiteTo
 			string strbad=strstring;  
 			  
 			//用自定义的方案来分割字符串:   
-			String[] strarry = System.Text.RegularExpressions.Regex.Split(strbad,"<Object ",RegexOptions.IgnoreCase);    
+			String[] strarry = System.Text.RegularExpressions.Regex.Split(strbad,"<Object(?=[\\s>])",RegexOptions.IgnoreCase);    
 			if(strarry.Length>1)      
 			{          
 				for( i=0;i<strarry.Length;i++)     
@@ -396,13 +396,13 @@ namespace MiteTo
 			string str=""; 
 			string strtable = strstring;
 			str = strtable; 
-			while(strtable.ToLower().IndexOf(strBegin)>-1) 
+			while(strtable.ToLower().IndexOf(strBegin.ToLower())>-1) 
 			{     //清掉以strBegin开头的标记    
-				start=strtable.ToLower().IndexOf(strBegin); 
-				end=strtable.ToLower().IndexOf(">",start);    
+				start=strtable.ToLower().IndexOf(strBegin.ToLower()); 
+				end=strtable.ToLower().IndexOf(strEnd.ToLower(),start);    
 				if(end>1)      
 				{     
-					strtable = strtable.Remove(start, end+1-start); 
+					strtable = strtable.Remove(start, end+strEnd.Length-start); 
 				} 
 				else
 				{
@@ -434,8 +434,8 @@ namespace MiteTo
 			for(int i=1;i<htmlCat.Length;i++)
 			{
 				int start=htmlCat[i].ToLower().IndexOf(">");
-				int end=htmlCat[i].ToLower().IndexOf(strEnd,start);    
-				Result[i - 1] = htmlCat[i].Substring(start + 1, end - start - 1);
+				int end=start<0?-1:htmlCat[i].ToLower().IndexOf(strEnd.ToLower(),start);    
+				if(end>-1) Result[i - 1] = htmlCat[i].Substring(start + 1, end - start - 1);
 			}
 			return Result; 
 		}
@@ -447,9 +447,9 @@ namespace MiteTo
 
 				int start=strstring.ToLower().IndexOf(strBegin.ToLower());  
                 
-				int end=strstring.ToLower().IndexOf(strEnd.ToLower(),start); 
+				int end=start<0?-1:strstring.ToLower().IndexOf(strEnd.ToLower(),start); 
 				
-                result = strstring.Substring(start, end - start + strEnd.Length);
+                if(end>-1) result = strstring.Substring(start, end - start + strEnd.Length);
 
 				return result;
 
@@ -484,7 +484,7 @@ namespace MiteTo
 		public static string [] clsLable(string strstring,string strState,string strEnd) 
 		{ 
 			int count=Regex.Split(strstring,strState,RegexOptions.IgnoreCase).Length;
-			string [] strResult=new string[count];
+			string [] strResult=new string[count-1];
 			int start;   //开始 
 			int end;     //尾部 
 			string strtable = strstring;
@@ -492,10 +492,10 @@ namespace MiteTo
 
 			for(int i=0;i<strResult.Length;i++)
 			{     //开始匹配 
-				start=strtable.ToLower().IndexOf(strState); 
+				start=strtable.ToLower().IndexOf(strState.ToLower()); 
 				if(start>-1)
 				{
-					end=strtable.ToLower().IndexOf(strEnd,start);
+					end=strtable.ToLower().IndexOf(strEnd.ToLower(),start);
 					if(end>1)      
 					{     
 						strResult[i]=strtable.Substring(start,end+strEnd.Length-start);

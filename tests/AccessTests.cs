@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace MiteTo.Tests
@@ -65,7 +66,28 @@ namespace MiteTo.Tests
 		{
 			Assert.Equal("(id >= 3) AND (id <= 4)|5", clsAccessConn.AccPagingID("news ORDER BY id", 2, 2, "news"));
 			Assert.Equal("(id >= 5) AND (id <= 5)|5", clsAccessConn.AccPagingID("news ORDER BY id", 2, 3, "news"));
+			Assert.Equal("|5", clsAccessConn.AccPagingID("news ORDER BY id", 2, 4, "news"));
 			Assert.Equal("|0", clsAccessConn.AccPagingID("news WHERE id > 9", 2, 1, "news"));
+		}
+
+		[Fact]
+		public void TwoRequestsAtOnceEachReadTheirOwnRows()
+		{
+			int faults = 0;
+			ThreadStart request = () =>
+			{
+				for (int n = 0; n < 100; n++)
+				{
+					string id = (n % 5 + 1).ToString();
+					try { if (clsAccessConn.AccRetrunDataReader("SELECT id FROM news WHERE id = " + id, "news")[0, 0] != id) Interlocked.Increment(ref faults); }
+					catch (Exception) { Interlocked.Increment(ref faults); }
+				}
+			};
+			var first = new Thread(request);
+			var second = new Thread(request);
+			first.Start(); second.Start();
+			first.Join(); second.Join();
+			Assert.Equal(0, faults);
 		}
 	}
 }

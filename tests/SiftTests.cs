@@ -16,8 +16,9 @@ namespace MiteTo.Tests
 		public void TagFiltersDropTheirTagsAndKeepTheText()
 		{
 			Assert.Equal("a b", clsSift.siftScript("a <script type=\"text/javascript\">alert(1)</script>b"));
-			Assert.Equal("ab", clsSift.siftTable("<TABLE border=1><tbody><tr><td>a</td><td>b</td></tr></tbody></table>"));
-			Assert.Equal("ab", clsSift.siftObject("a<object data=\"x.swf\">inner</object>b"));
+			Assert.Equal("ab", clsSift.siftScript("a<script>alert(1)</script>b"));
+			Assert.Equal("Ab", clsSift.siftTable("<TABLE border=1><tbody><tr><td>A</TD><td>b</td></tr></tbody></table>"));
+			Assert.Equal("ab", clsSift.siftObject("a<object\ndata=\"x.swf\">inner</object>b"));
 			Assert.Equal("Hi there", clsSift.siftHTML("<p>Hi <b>there</b></p>"));
 			Assert.Equal("see link and two", clsSift.siftA("see <a href=\"x\">link</a> and <A HREF=y>two</A>"));
 			Assert.Equal("ab</font>c", clsSift.siftPublic("a<font color=red>b</font>c", "<font", ">"));
@@ -27,7 +28,7 @@ namespace MiteTo.Tests
 		public void SiftImgKeepsThePartBeforeTheFirstImage()
 		{
 			Assert.Equal("<p>Hithere</p>", clsSift.siftImg("<p>Hi<IMG src=a.png>there</p>"));
-			Assert.Equal("<p>a b!</p>", clsSift.siftImg("<p>a<img src=a.png> b<IMG src=b.png>!</p>"));
+			Assert.Equal("<p>a b!</p>", clsSift.siftImg("<p>a<img\nsrc=a.png> b<IMG src=b.png>!</p>"));
 			Assert.Equal("<p>none</p>", clsSift.siftImg("<p>none</p>"));
 		}
 
@@ -35,7 +36,9 @@ namespace MiteTo.Tests
 		public void GetPublicReturnsTheContentOfEveryTag()
 		{
 			Assert.Equal(new[] { "one", "two" }, clsSift.GetPublic("<li class=a>one</li><li>two</li>", "<li", "</li>"));
+			Assert.Equal(new[] { "one", null }, clsSift.GetPublic("<li>one</li><li>two", "<li", "</li>"));
 			Assert.Equal("<B>bold</b>", clsSift.GetStrPublic("x<B>bold</b>y", "<b>", "</b>"));
+			Assert.Equal("x<b>bold", clsSift.GetStrPublic("x<b>bold", "<b>", "</b>"));
 		}
 
 		[Fact]
