@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Web;
 using System.Web.UI;
-using System.Web.Script.Serialization;
 namespace MiteTo
 {
 	/// <summary>
