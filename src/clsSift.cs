@@ -111,22 +111,22 @@ namespace MiteTo
 			{
 				string str=""; 
                 string strbad = strstring;
-                String[] aaa = System.Text.RegularExpressions.Regex.Split(strbad, "<SCRIPT(?=[\\s>])", RegexOptions.IgnoreCase);   
-				if(aaa.Length>1) 
+                String[] strarry = System.Text.RegularExpressions.Regex.Split(strbad, "<SCRIPT(?=[\\s>])", RegexOptions.IgnoreCase);   
+				if(strarry.Length>1) 
 				{    
-                    for (int i = 0;i<aaa.Length ;i++)    
+                    for (int i = 0;i<strarry.Length ;i++)    
 					{      
-                        String[] bbb = System.Text.RegularExpressions.Regex.Split(aaa[i], "</SCRIPT>", RegexOptions.IgnoreCase); 
-						if(bbb.Length>1)   
+                        String[] strarry2 = System.Text.RegularExpressions.Regex.Split(strarry[i], "</SCRIPT>", RegexOptions.IgnoreCase); 
+						if(strarry2.Length>1)   
 						{    
-                            for (int j = 0;j<bbb.Length;j++)      
+                            for (int j = 0;j<strarry2.Length;j++)      
 							{       
-								if(j!=0) str=str+bbb[j];      
+								if(j!=0) str=str+strarry2[j];      
 							} 
 						}     
 						else    
 						{     
-							str=str+aaa[i];    
+							str=str+strarry[i];    
 						} 
 					} 
 					return str;  
@@ -387,7 +387,7 @@ namespace MiteTo
 		//功能： 清掉非法的< >之间标记内容,用于清除列表搜索中的不必要的内容
 		//参数: strstring 要清除表格标记的字符 
 		//参数: strBegin 要清除内容的起始字符
-		//参数: strEd 要清除内容的结束字符
+		//参数: strEnd 要清除内容的结束字符
 		//版本：2005-07-19
 		public static string siftPublic(string strstring,string strBegin,string strEnd) 
 		{ 
@@ -420,7 +420,7 @@ namespace MiteTo
 		//功能： 返回非法的< >之间标记内容,用于清除列表搜索中的不必要的内容
 		//参数: strstring 要清除表格标记的字符 
 		//参数: strBegin 要清除内容的起始字符
-		//参数: strEd 要清除内容的结束字符
+		//参数: strEnd 要清除内容的结束字符
 		//版本：2005-07-19
 		public static string [] GetPublic(string strstring,string strBegin,string strEnd) 
 		{ 
@@ -481,9 +481,9 @@ namespace MiteTo
 
 
 		#region clsLable 过滤指定的标记
-		public static string [] clsLable(string strstring,string strState,string strEnd) 
+		public static string [] clsLable(string strstring,string strBegin,string strEnd) 
 		{ 
-			int count=Regex.Split(strstring,strState,RegexOptions.IgnoreCase).Length;
+			int count=Regex.Split(strstring,strBegin,RegexOptions.IgnoreCase).Length;
 			string [] strResult=new string[count-1];
 			int start;   //开始 
 			int end;     //尾部 
@@ -492,7 +492,7 @@ namespace MiteTo
 
 			for(int i=0;i<strResult.Length;i++)
 			{     //开始匹配 
-				start=strtable.ToLower().IndexOf(strState.ToLower()); 
+				start=strtable.ToLower().IndexOf(strBegin.ToLower()); 
 				if(start>-1)
 				{
 					end=strtable.ToLower().IndexOf(strEnd.ToLower(),start);
