@@ -203,11 +203,10 @@ namespace MiteTo
 
             //创建一个新的数据表对象
             DataTable dataTab = new DataTable("sqlPaging");
-            DataColumn myDataCoumn = new DataColumn();
 
             for (int f = 0; f < intFieldCount; f++)
             {
-                myDataCoumn = dataTab.Columns.Add(arrField[f],
+                dataTab.Columns.Add(arrField[f],
                                   Type.GetType("System.String"));
             }
 

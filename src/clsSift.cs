@@ -473,8 +473,7 @@ namespace MiteTo
 			{
 				return null;
 			}
-			var temp = str.Replace("=\"", "").Trim();
-			strResult=  temp.Split('"')[0];
+			strResult=  str.Replace("=\"", "").Trim().Split('"')[0];
 			return strResult;
 		} 
 		#endregion

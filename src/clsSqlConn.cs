@@ -28,14 +28,13 @@ public static string SqlStr=null;
             cmd.Transaction = tx;
             try
             {
-                int count = 0;
                 for (int n = 0; n < SQLStringList.Count; n++)
                 {
                     string strsql = SQLStringList[n];
                     if (strsql.Trim().Length > 1)
                     {
                         cmd.CommandText = strsql;
-                        count += cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
                     }
                 }
                 tx.Commit();
@@ -115,11 +114,10 @@ public static string SqlStr=null;
 
                     //创建一个新的数据表对象
                     dataTab = new DataTable("sqlPaging");
-                    DataColumn myDataCoumn = new DataColumn();
 
                     for (int f = 0; f < intFieldCount; f++)
                     {
-                        myDataCoumn = dataTab.Columns.Add(arrField[f],
+                        dataTab.Columns.Add(arrField[f],
                                           Type.GetType("System.String"));
                     }
 
@@ -277,10 +275,9 @@ public static string SqlStr=null;
         using (SqlConnection connection = new SqlConnection(SqlStr))
         {
             connection.Open();
-            SqlDataReader returnReader;
             SqlCommand command = BuildQueryCommand(connection, storedProcName, parameters);
             command.CommandType = CommandType.StoredProcedure;
-            returnReader = command.ExecuteReader(CommandBehavior.CloseConnection);
+            command.ExecuteReader(CommandBehavior.CloseConnection);
         }
     }
     /// <summary>
