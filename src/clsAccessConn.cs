@@ -131,16 +131,16 @@ namespace MiteTo
 		}
 		    
 		//过程名：Function AccPaging
-		//功能：给出SQL语句，位于第Coding页的intPageValue条数据。
+		//功能：给出SQL语句，位于第nPage页的intPageValue条数据。
 		//参数：strSql String 构成的SQL语句
 		//参数：intPageValue 整数 每页显示纪录数
-		//参数：Coding 整数 第几页数据
+		//参数：nPage 整数 第几页数据
 		//参数：arrField 字符串 数组， 需要返回的数据库的字段。
 		//返回结果：当前页数据组成的二维数组
 		//版本：2004-12-28
 		public static string[,] AccPaging(string strSql, 
 										  int intPageValue,
-										  int Coding, 
+										  int nPage, 
 										  string[] arrField) {
 			AccOpen();
 			
@@ -151,13 +151,13 @@ namespace MiteTo
 			//创建一个空数组
 			//最小的数据表和传入值保持不变
 			if(intPageValue == 0) intPageValue = 1;
-			if(Coding == 0) Coding = 1;
+			if(nPage == 0) nPage = 1;
 			string[,] arrRecord = new string[intPageValue ,intFieldCount];
 
 			//读取当前页面数据
-			if(Coding !=1) {
+			if(nPage !=1) {
 				//先略过前(nPage-1)*intPageValue记录
-				for(int i=0;i<((Coding -1)*intPageValue);i++){
+				for(int i=0;i<((nPage -1)*intPageValue);i++){
 					Datareaderjk.Read();
 				}
 			}
@@ -179,16 +179,16 @@ namespace MiteTo
 			return arrRecord;
 		}
         //过程名：function AccPaging
-        //功能：给出SQL语句，位于第Coding页的intPageValue条数据。
+        //功能：给出SQL语句，位于第nPage页的intPageValue条数据。
         //数据类型：strSql 字符串 构成的SQL语句
         //数据类型：intPageValue 整数 每页显示纪录数
-        //数据类型：Coding 整数 第几页数据
+        //数据类型：nPage 整数 第几页数据
         //数据类型：arrField 字符串 数组， 需要返回的数据库的字段。
         //返回结果：当前页数据组成的DataTable
         //版本：2005-07-16
         public static System.Data.DataTable AccPaging(string strSql,
                                   int intPageValue,
-                                  int Coding,
+                                  int nPage,
                                   string[] arrField, bool bitDataTable)
         {
             AccOpen();
@@ -218,9 +218,9 @@ namespace MiteTo
                 intPageValue = 1;
             }
 
-            if (Coding == 0)
+            if (nPage == 0)
             {
-                Coding = 1;
+                nPage = 1;
             }
 
             //创建一个空数组
@@ -230,10 +230,10 @@ namespace MiteTo
             /*
             *读数据
             */
-            if (Coding != 1)
+            if (nPage != 1)
             {
-                //先略过前(Coding-1) * intPageValue 纪录
-                for (int i = 0; i < (Coding - 1) * intPageValue; i++)
+                //先略过前(nPage-1) * intPageValue 纪录
+                for (int i = 0; i < (nPage - 1) * intPageValue; i++)
                 {
                     Datareaderjk.Read();
                 }
@@ -273,10 +273,10 @@ namespace MiteTo
         }
 	
 		//过程名：function AccPagingID
-		//功能：给出表名和条件，返回第Coding页intPageValue条数据的id范围子句及总记录数。
+		//功能：给出表名和条件，返回第nPage页intPageValue条数据的id范围子句及总记录数。
 		//参数：strTabAndWhere String 表名和条件
 		//参数：intPageValue 整数 每页显示纪录数
-		//参数：Coding 整数 第几页数据
+		//参数：nPage 整数 第几页数据
 		//参数：TableName String 表名
 		//返回结果：id范围子句 + "|" + 总记录数
 		//版本：2004-12-28
@@ -284,7 +284,7 @@ namespace MiteTo
 		public static string AccPagingID(
 			string strTabAndWhere, 	//表名和条件						
 			int intPageValue,   	//每页显示的条数 
-			int Coding,   	//第几页
+			int nPage,   	//第几页
 			string TableName		//表名	
 		)	
 		{
@@ -300,17 +300,17 @@ namespace MiteTo
 			//总行数
 
 			//设置当前页的值	
-			if(Coding == 0) Coding = 1;
+			if(nPage == 0) nPage = 1;
 				//第一页为0
 			
 			string strSql ;
 			strSql = "";
-			if (intRowCount > intPageValue*(Coding-1))   //当前页有记录
+			if (intRowCount > intPageValue*(nPage-1))   //当前页有记录
 			{	
-				//判断总行数是否小于 intPageValue * Coding
-				if((intRowCount - 1)  < (intPageValue * Coding))
+				//判断总行数是否小于 intPageValue * nPage
+				if((intRowCount - 1)  < (intPageValue * nPage))
 				{ //小于
-					int intExtreIdValue1 = Convert.ToInt32(myTab.Rows[intPageValue*(Coding-1)][0]);
+					int intExtreIdValue1 = Convert.ToInt32(myTab.Rows[intPageValue*(nPage-1)][0]);
 					int intExtreIdValue2 = Convert.ToInt32(myTab.Rows[intRowCount - 1 ][0]);
 					
 					//在SQL语句中 （Id >=65）AND (id <=23)
@@ -331,8 +331,8 @@ namespace MiteTo
 
 					//计算页方程：
 					//第 (intPageValue*nPage -1)  个元素开始
-					int intExtreIdValue1 = Convert.ToInt32(myTab.Rows[intPageValue*(Coding-1)][0]);
-					int intExtreIdValue2 = Convert.ToInt32(myTab.Rows[intPageValue*Coding-1][0]);
+					int intExtreIdValue1 = Convert.ToInt32(myTab.Rows[intPageValue*(nPage-1)][0]);
+					int intExtreIdValue2 = Convert.ToInt32(myTab.Rows[intPageValue*nPage-1][0]);
 					
 					//在SQL语句中 （Id >=65）AND (id <=23)
 					//不能放置（id >=23）AND (id <=65)

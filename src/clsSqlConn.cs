@@ -78,17 +78,17 @@ public static string SqlStr=null;
   }   
   }  
   //过程名：function sqlPaging
-  //功能：给出SQL语句，位于第Coding页的intPageValue条数据。
+  //功能：给出SQL语句，位于第nPage页的intPageValue条数据。
   //数据类型：strSql 字符串 构成的SQL语句
   //数据类型：intPageValue 整数 每页显示纪录数
-  //数据类型：Coding 整数 第几页数据
+  //数据类型：nPage 整数 第几页数据
   //数据类型：arrField 字符串 数组， 需要返回的数据库的字段。
   //返回结果：当前页数据组成的DataTable
   //版本：2005-07-16
  
     public static System.Data.DataTable sqlPaging(string strSql,
                                       int intPageValue,
-                                      int Coding,
+                                      int nPage,
                                       string[] arrField,Boolean bitDataTable) 
 {   
             //数据表格
@@ -128,9 +128,9 @@ public static string SqlStr=null;
                         intPageValue = 1;
                     }
 
-                    if (Coding == 0)
+                    if (nPage == 0)
                     {
-                        Coding = 1;
+                        nPage = 1;
                     }
 
                     //创建一个空数组
@@ -140,10 +140,10 @@ public static string SqlStr=null;
                     /*
                     *读数据
                     */
-                    if (Coding != 1)
+                    if (nPage != 1)
                     {
-                        //先略过前(Coding-1) * intPageValue 纪录
-                        for (int i = 0; i < ((Coding - 1) * intPageValue); i++)
+                        //先略过前(nPage-1) * intPageValue 纪录
+                        for (int i = 0; i < ((nPage - 1) * intPageValue); i++)
                         {
                             myReader.Read();
                         }
@@ -204,8 +204,8 @@ public static string SqlStr=null;
             try
             {
                 myConnection.Open();
-                SqlDataAdapter myDatatable = new SqlDataAdapter(SQLStr, myConnection);
-                myDatatable.Fill(myDataSet, TableName);
+                SqlDataAdapter myDataAdapter = new SqlDataAdapter(SQLStr, myConnection);
+                myDataAdapter.Fill(myDataSet, TableName);
 
             }
             catch (Exception E)
