@@ -21,7 +21,7 @@ namespace MiteTo.Tests
 			Assert.Equal("ab", clsSift.siftObject("a<object\ndata=\"x.swf\">inner</object>b"));
 			Assert.Equal("Hi there", clsSift.siftHTML("<p>Hi <b>there</b></p>"));
 			Assert.Equal("see link and two", clsSift.siftA("see <a href=\"x\">link</a> and <A HREF=y>two</A>"));
-			Assert.Equal("ab</font>c", clsSift.siftPublic("a<font color=red>b</font>c", "<font", ">"));
+			Assert.Equal("ab[/url]c", clsSift.siftPublic("a[URL=x]b[/url]c", "[url", "]"));
 		}
 
 		[Fact]
@@ -51,7 +51,8 @@ namespace MiteTo.Tests
 		[Fact]
 		public void ClsLableReturnsEachMarkedPart()
 		{
-			string[] parts = clsSift.clsLable("x<b>1</b>y<b>2</b>z", "<b>", "</b>");
+			string[] parts = clsSift.clsLable("x<b>1</b>y<b>2</b>z", "<B>", "</B>");
+			Assert.Equal(2, parts.Length);
 			Assert.Equal("<b>1</b>", parts[0]);
 			Assert.Equal("<b>2</b>", parts[1]);
 		}
